@@ -249,7 +249,7 @@ namespace NavPopupFinderNET
         private void SearchForm_KeyDown(object sender, KeyEventArgs e)
         {          
             if (e.KeyCode == Keys.Escape) OnEvent.Invoke(0, 0, null);
-            if (e.KeyCode == Keys.Return) OnEvent.Invoke(1, 2, txtFind.Text);
+            if (e.KeyCode == Keys.Return) OnEvent.Invoke(1, currentType, txtFind.Text);
             // Alt+1..4 and Alt+F/R/D/C pick a type; 4 and 5 only work in extended mode.
             if ((e.KeyCode == Keys.D1 || e.KeyCode == Keys.NumPad1) && e.Alt) ChangeSource(2);
             if ((e.KeyCode == Keys.D2 || e.KeyCode == Keys.NumPad2) && e.Alt) ChangeSource(3);
