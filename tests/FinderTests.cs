@@ -37,7 +37,7 @@ namespace NavFinderTests
         }
 
         /// <summary>
-        /// Runs modal, a timer calls act once inside the modal loop; a second tick means act did
+        /// Runs modal while a timer calls act once inside its loop; a second tick means act did
         /// not end the loop, and the timer then ends it itself. Returns the number of ticks.
         /// </summary>
         private static int RunModal(Action modal, Action act, Func<Form> target)
