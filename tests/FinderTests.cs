@@ -57,8 +57,9 @@ namespace NavFinderTests
             string[] shown = null;
             Func<Form> box = () => Application.OpenForms.Cast<Form>().ToList().First(f => f.GetType().Name == "MessageBoxForm");
             RunModal(() => finder.Load(filename), () => {
-                shown = new[] { box().Text, (string)box().GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box()) };
-                box().Close();
+                Form shownBox = box();
+                shown = new[] { shownBox.Text, (string)shownBox.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shownBox) };
+                shownBox.Close();
             }, box);
             return shown;
         }
