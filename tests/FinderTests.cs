@@ -165,10 +165,10 @@ namespace NavFinderTests
             finder.ServerType = "NAVISION";
             finder.Load(file);
 
-            Assert.Equal("navision://client/run?database=My%20Database%26company=Smith%20%26%20Sons%26target=Form21%26servertype=NAVISION", BusinessController.GetLink(Finder.finderObjects, 2, "customer CARD"));
-            Assert.Equal("navision://client/run?database=My%20Database%26company=Smith%20%26%20Sons%26target=Report6%26requestform=Yes%26servertype=NAVISION", BusinessController.GetLink(Finder.finderObjects, 3, "Trial Balance"));
+            Assert.Equal("navision://client/run?database=My%20Database&company=Smith%20%26%20Sons&target=Form21&servertype=NAVISION", BusinessController.GetLink(Finder.finderObjects, 2, "customer CARD"));
+            Assert.Equal("navision://client/run?database=My%20Database&company=Smith%20%26%20Sons&target=Report6&requestform=Yes&servertype=NAVISION", BusinessController.GetLink(Finder.finderObjects, 3, "Trial Balance"));
             finder.ServerName = "srv\\nav";
-            Assert.Equal("navision://client/run?servername=srv%5Cnav%26database=My%20Database%26company=Smith%20%26%20Sons%26target=Form22%26servertype=NAVISION", BusinessController.GetLink(Finder.finderObjects, 2, "Customer List"));
+            Assert.Equal("navision://client/run?servername=srv%5Cnav&database=My%20Database&company=Smith%20%26%20Sons&target=Form22&servertype=NAVISION", BusinessController.GetLink(Finder.finderObjects, 2, "Customer List"));
             Assert.Null(BusinessController.GetLink(Finder.finderObjects, 2, "Chart of Accounts"));
             Assert.Null(BusinessController.GetLink(Finder.finderObjects, 3, "Customer Card"));
 

@@ -234,10 +234,10 @@ namespace NavPopupFinderNET
 
         protected void SearchForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // The form is never really closed; event 0 lets the owner hide it, and the instance is
-            // reused.
+            // A user's close never really closes the form; event 0 lets the owner hide it, and the
+            // instance is reused. Any other reason, such as shutdown, lets it close.
             OnEvent.Invoke(0, 0, null);
-            e.Cancel = true;
+            e.Cancel = e.CloseReason == CloseReason.UserClosing;
         }
 
         public void PressEnter()

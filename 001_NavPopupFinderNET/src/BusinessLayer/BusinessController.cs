@@ -39,12 +39,12 @@ namespace NavPopupFinderNET.BusinessLayer
             string url = String.Empty;
 
             if(String.IsNullOrEmpty(ResourceController.ServerName))
-                url = String.Format("navision://client/run?database={0}&company={1}&target={2}{4}&servertype={3}", ResourceController.Database, ResourceController.Company, t + n, ResourceController.ServerType, type == 3 ? "&requestform=" + ResourceController.LanguageYes : String.Empty);
+                url = String.Format("navision://client/run?database={0}&company={1}&target={2}{4}&servertype={3}", GetValidUrl(ResourceController.Database), GetValidUrl(ResourceController.Company), t + n, GetValidUrl(ResourceController.ServerType), type == 3 ? "&requestform=" + GetValidUrl(ResourceController.LanguageYes) : String.Empty);
             else
-                url = String.Format("navision://client/run?servername={4}&database={0}&company={1}&target={2}{5}&servertype={3}", ResourceController.Database, ResourceController.Company, t + n, ResourceController.ServerType, ResourceController.ServerName, type == 3 ? "&requestform=" + ResourceController.LanguageYes : String.Empty);
+                url = String.Format("navision://client/run?servername={4}&database={0}&company={1}&target={2}{5}&servertype={3}", GetValidUrl(ResourceController.Database), GetValidUrl(ResourceController.Company), t + n, GetValidUrl(ResourceController.ServerType), GetValidUrl(ResourceController.ServerName), type == 3 ? "&requestform=" + GetValidUrl(ResourceController.LanguageYes) : String.Empty);
 
             // GetNumber gives 0 when no object matches, and 0 is treated as "not found".
-            return n!=0 ? GetValidUrl(url) : null;
+            return n!=0 ? url : null;
         }
 
         public static String GetValidUrl(string url) {

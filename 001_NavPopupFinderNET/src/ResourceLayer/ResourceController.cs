@@ -11,7 +11,7 @@ namespace NavPopupFinderNET.ResourceLayer
     public class ResourceController
     {
         /// <summary>
-        /// Inserted into the link as they are; only GetValidUrl escapes them afterwards.
+        /// GetLink escapes each value with GetValidUrl before inserting it into the link.
         /// </summary>
         public static string Database = String.Empty;
         public static string Company = String.Empty;
@@ -35,23 +35,24 @@ namespace NavPopupFinderNET.ResourceLayer
             IList<FinderObject> finderObjects = new List<FinderObject>();
             try
             {
-                StreamReader sr = new StreamReader(filename);
-                String line;
-                while ((line = sr.ReadLine()) != null)
+                using (StreamReader sr = new StreamReader(filename))
                 {
-                    string[] dataRow = line.Split(';');
-                    if (Extended)
+                    String line;
+                    while ((line = sr.ReadLine()) != null)
                     {
-                        if (dataRow[0].Equals("2") || dataRow[0].Equals("3") || dataRow[0].Equals("4") || dataRow[0].Equals("5"))
-                            finderObjects.Add(new FinderObject(dataRow));
-                    }
-                    else
-                    {
-                        if(dataRow[0].Equals("2") || dataRow[0].Equals("3"))
-                            finderObjects.Add(new FinderObject(dataRow));
+                        string[] dataRow = line.Split(';');
+                        if (Extended)
+                        {
+                            if (dataRow[0].Equals("2") || dataRow[0].Equals("3") || dataRow[0].Equals("4") || dataRow[0].Equals("5"))
+                                finderObjects.Add(new FinderObject(dataRow));
+                        }
+                        else
+                        {
+                            if(dataRow[0].Equals("2") || dataRow[0].Equals("3"))
+                                finderObjects.Add(new FinderObject(dataRow));
+                        }
                     }
                 }
-                sr.Close();
             }
             catch (FileNotFoundException)
             {
