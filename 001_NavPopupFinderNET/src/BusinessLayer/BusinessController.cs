@@ -47,10 +47,10 @@ namespace NavPopupFinderNET.BusinessLayer
             return n!=0 ? url : null;
         }
 
-        public static String GetValidUrl(string url) {
+        public static String GetValidUrl(string value) {
             // Each step only adds '%' sequences, which later steps never touch, so nothing is
             // encoded twice. For example, "a b&c" becomes "a%20b%26c".
-            return url.Replace("\\", "%5C").Replace(" ", "%20").Replace("&", "%26");
+            return value.Replace("\\", "%5C").Replace(" ", "%20").Replace("&", "%26");
         }
 
         public static int GetNumber(IList<FinderObject> objects, int type, string name) {
